@@ -1,0 +1,62 @@
+namespace JALDERO.Bussiness
+{
+    using JALDERO.DBModule;
+    using JALDERO.Common;
+    using JALDERO.SPL.ORM;
+    using JALDERO.SPL.Factory;
+    
+    using JALDERO.DBModule.Sys;
+
+    public class RuleBLL :BaseBussnies
+    {
+        public RuleBLL() : base()
+        {
+
+        }
+        public override bool Insert()
+        {
+            try
+            {
+
+                BeforeInsert();
+                bool rr = base.Insert();
+                if (rr)
+                {
+
+                    AfterUpdate();
+
+                }
+                return rr;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public void BeforeInsert()
+        {
+
+        }
+
+        public void AfterInsert()
+        {
+
+        }
+
+        public void BeforeUpdate()
+        {
+
+        }
+        public void AfterUpdate()
+        {
+
+        }
+        
+
+        public RuleBLL(BaseEntity obj)
+        {
+
+        }
+    }
+}
