@@ -8,11 +8,8 @@ using System.Data;
 using JALDERO.Bussiness;
 using JALDERO.DAL;
 using JALDERO.Common;
-using JALDERO.DataObject;
-using JALDERO.SPL;
 
 using JALDERO.SPL.ORM;
-using JALDERO.SPL.Base;
 namespace JALDERO.Bussiness
 {
         #region BaseBussnies
@@ -249,7 +246,7 @@ namespace JALDERO.Bussiness
                     public virtual TEntity GetEntityByCondition<T>(string Condition)
                     {
                         DialectFactory df = DialectFactory.instance(entity);
-                        return GetEntityBySqlComm<TEntity>(df.SelectAllCommand() + " where " + Condition);
+                        return GetEntityBySqlComm(df.SelectAllCommand() + " where " + Condition) as TEntity;
                     }
                     /// <summary>
                     /// 根据传入的条件，返回相关数据

@@ -13,7 +13,6 @@ namespace JALDERO.Bussiness
     using System.Data;
     using JALDERO.Lite;
     using JALDERO.RuleEngine.Core;
-    using JALDERO.DBModule.StatusManage.entity;
 
     public class BaseBussnies        
     {
