@@ -71,7 +71,7 @@ namespace JALDERO.Bussiness
                          /// <returns></returns>
                          public virtual bool Save()
                          {
-                            return false;
+                            return Insert();
                          }
                          /// <summary>
                          /// 根据传入的entity插入数据库中
@@ -173,7 +173,7 @@ namespace JALDERO.Bussiness
                         /// <returns>IList of entity</returns>
                         public virtual IList<TEntity> GetList()
                         {
-                            return null;
+                            return GetEntityListByCondition<TEntity>("");
                         }
 
                         /// <summary>
@@ -434,7 +434,7 @@ namespace JALDERO.Bussiness
                         /// <returns>结果集，如果为空，则错误</returns>
                         public virtual IList<BaseEntity> GetEntitysSplitPage(string Condition)
                         {
-                            Order = Order == "" ? entity.getKey() : Order;
+                            Order = Order == "" || Order == null ? entity.getKey() : Order;
                             string sql = string.Empty;
                             try
                             {
@@ -465,7 +465,7 @@ namespace JALDERO.Bussiness
                         /// <returns>结果集，如果为空，则错误</returns>
                         public virtual System.Data.DataTable GetDataTableSplitPage(string Condition)
                         {
-                            Order = Order == "" ? entity.getKey() :  Order;
+                            Order = Order == "" || Order == null ? entity.getKey() :  Order;
                             string sql = string.Empty;
                             try
                             {
@@ -640,7 +640,7 @@ namespace JALDERO.Bussiness
         {
 
         }
-        public EnttityBLL(JALDERO.DBModule.BaseEntity  obj)
+        public EnttityBLL(JALDERO.DBModule.BaseEntity  obj) : base(obj)
         {
 
         }

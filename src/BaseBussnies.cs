@@ -331,7 +331,7 @@ namespace JALDERO.Bussiness
 
         public virtual IList<BaseEntity> GetEntitysSplitPage(string Condition)
         {
-            Order = Order == "" ? entity.getKey() : Order;
+            Order = Order == "" || Order == null ? entity.getKey() : Order;
             string SqlComm = string.Empty;
             try
             {
@@ -440,7 +440,7 @@ namespace JALDERO.Bussiness
                 return null;
             }
             IList<BaseEntity> xin = new List<BaseEntity>();
-            for (int ij = 0; ij < id.Length-1 ; ij++)
+            for (int ij = 0; ij < id.Length ; ij++)
             {
                 BaseEntity be = GetEntityById(id[ij]);
                 xin.Add(be);
@@ -606,10 +606,10 @@ namespace JALDERO.Bussiness
             string SqlComm = string.Empty;
             try
             {
-                string order = Order == "" || Order == null ? "" : "( Order by " + Order + " ) ";
+                string order = Order == "" || Order == null ? "" : "( Order by " + Order + " ";
                 order = order == "" ? " " : order + (Desc == "Yes" ? " Desc) " : " Asc) ");
                 SqlComm = "SELECT TOP " + PageSize.ToString()
-                    + " * FROM  (   SELECT ROW_NUMBER() OVER" + Order + " AS RowNumber,* FROM " + entity.getTableName() + ") A WHERE RowNumber > " +
+                    + " * FROM  (   SELECT ROW_NUMBER() OVER" + order + " AS RowNumber,* FROM " + entity.getTableName() + ") A WHERE RowNumber > " +
                     (PageIndex - 1) * PageSize;
 
                 ObjectMapper om = new ObjectMapper( entity);
@@ -638,7 +638,7 @@ namespace JALDERO.Bussiness
             }
             catch(Exception ex)
             {
-                msg = "信息源:" + ex.Source + "/r/n消息:" + ex.Message;
+                msg = "信息源:" + ex.Source + "\r\n消息:" + ex.Message;
                 Log.XTrace.WriteLine("-------------------------------SqlCommand Error---------------------------------");
                 Log.XTrace.WriteLine(msg);
                 Log.XTrace.WriteLine(SqlCommand);

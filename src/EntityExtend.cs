@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using JALDERO.DBModule;
 using JALDERO.Bussiness;
 using JALDERO.Common;
@@ -148,7 +149,18 @@ namespace JALDERO.Bussiness
         /// <param name="entity"></param>
        public static void LoadDetailData(this BaseEntity entity)
        {
-
+           BaseEntity row = new BaseBussnies(entity).GetEntityById(Convert.ToString(Globals.GetPropertyValue(entity, entity.getKey())));
+           if (row == null)
+           {
+               return;
+           }
+           foreach (PropertyInfo p in entity.GetType().GetProperties())
+           {
+               if (p.CanRead && p.CanWrite)
+               {
+                   p.SetValue(entity, p.GetValue(row, null), null);
+               }
+           }
        }
     }
 }

@@ -54,7 +54,7 @@ namespace JALDERO.Bussiness
         }
         
 
-        public RuleBLL(BaseEntity obj)
+        public RuleBLL(BaseEntity obj) : base(obj)
         {
 
         }

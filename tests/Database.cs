@@ -19,6 +19,13 @@ namespace Backend.Tests
         public DateTime? joined { get; set; }
     }
 
+    [Table(TableName = "item", Guid = "no")]
+    public class Item : BaseEntity
+    {
+        public int no { get; set; }
+        public string name { get; set; }
+    }
+
     /// <summary>
     /// Each test starts on a new database file: the library's schema and the test tables, through the stand-in.
     /// </summary>
@@ -29,7 +36,8 @@ namespace Backend.Tests
             DbProviderFactories.RegisterFactory("System.Data.SqlClient", StandInFactory.Instance);
             File.Delete("backend-tests.db");
             new BaseBussnies().RunSqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "schema.sql")) +
-                "create table customer (id uniqueidentifier not null primary key, name nvarchar(50) null, amount decimal(18,2) null, joined datetime null);");
+                "create table customer (id uniqueidentifier not null primary key, name nvarchar(50) null, amount decimal(18,2) null, joined datetime null);" +
+                "create table item (no int not null primary key, name nvarchar(50) null);");
         }
 
         protected static Customer Save(string name, decimal amount)
