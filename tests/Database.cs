@@ -26,6 +26,10 @@ namespace Backend.Tests
         public string name { get; set; }
     }
 
+    public class CustomerBLL : BaseBussnies
+    {
+    }
+
     /// <summary>
     /// Each test starts on a new database file: the library's schema and the test tables, through the stand-in.
     /// </summary>

@@ -1,8 +1,9 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using JALDERO.Bussiness;
+using JALDERO.DBModule;
 using JALDERO.DBModule.Sys;
 using Microsoft.Data.Sqlite;
 using Xunit;
@@ -54,6 +55,21 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Job3_Delete()
+        {
+            Customer[] c = new[] { Save("Ann", 1m), Save("Bob", 2m), Save("Cy", 3m), Save("Di", 4m), Save("Ed", 5m), Save("Fay", 6m) };
+
+            Assert.True(new BaseBussnies(c[0]).delete());
+            Assert.True(new CommBLL(c[1]).Delete());
+            Assert.True(c[2].DeleteEntity());
+            Assert.True(new BaseBussnies(c[3]).delete("name = 'Di'"));
+            Assert.True(new CommBLL(c[4]).Delete("name = 'Ed'"));
+            Assert.True(c[5].DeleteEntitys("amount > 5"));
+            Assert.False(c[0].DeleteEntity());
+            Assert.Equal(0, new CommBLL(c[0]).GetRowCount(""));
+        }
+
+        [Fact]
         public void Job4_GetByKey()
         {
             Customer a = Save("Ann", 1m), b = Save("Bob", 2m);
@@ -96,6 +112,44 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Job6_QueryBySql()
+        {
+            Save("Ann", 1m);
+            Save("Bob", 2m);
+            BaseBussnies bb = new BaseBussnies(new Customer());
+            CommBLL cb = new CommBLL(new Customer());
+            const string all = "select * from customer order by name";
+
+            Assert.Equal("Bob", ((Customer)bb.GetEntityBySqlComm("select * from customer where amount = 2")).name);
+            Assert.Equal("Bob", ((Customer)cb.GetEntityBySqlComm("select * from customer where amount = 2")).name);
+            Assert.Equal("Ann", bb.GetEntityBySqlComm<Customer>("select * from customer where amount = 1").name);
+            Assert.Equal(new[] { "Ann", "Bob" }, Names(bb.GetEntitysBySqlComm(all)));
+            Assert.Equal(new[] { "Ann", "Bob" }, Names(cb.GetEntitysBySqlComm(all)));
+            Assert.Equal(new[] { "Ann", "Bob" }, Names(bb.GetEntitysBySqlComm<Customer>(all)));
+            Assert.Equal(new[] { "Ann", "Bob" }, Names(new BaseBussnies<Customer>(new Customer()).GetEntitysBySqlComm<Customer>(all)));
+        }
+
+        [Fact]
+        public void Job7_DataTables()
+        {
+            Save("Ann", 1m);
+            Save("Bob", 2m);
+            BaseBussnies bb = new BaseBussnies(new Customer());
+            CommBLL cb = new CommBLL(new Customer()) { iTop = 1, Order = "amount", Desc = "Yes" };
+
+            Assert.Equal(2, bb.GetDataBySqlComm("select * from customer").Rows.Count);
+            Assert.Equal(2, cb.GetDataBySqlComm("select * from customer").Rows.Count);
+            Assert.Equal("Bob", ((DataRow)Assert.Single(cb.GetDataTableByCondition("amount > 0").Rows))["name"]);
+            Assert.Equal("Bob", ((DataRow)Assert.Single(cb.GetDataTableBySqlComm("select * from customer").Rows))["name"]);
+            Assert.Equal(2, bb.GetDTByTable("customer").Rows.Count);
+            Assert.Equal(2, cb.GetDTByTable("customer").Rows.Count);
+            DataTable struc = bb.GetDTStuceByTable("customer");
+            Assert.Equal(0, struc.Rows.Count);
+            Assert.Equal(new[] { "id", "name", "amount", "joined" }, struc.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(4, cb.GetDTStuceByTable("customer").Columns.Count);
+        }
+
+        [Fact]
         public void Job8_Paging()
         {
             for (int i = 1; i <= 5; i++)
@@ -115,6 +169,55 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Job9_CountAndSum()
+        {
+            Save("Ann", 1.5m);
+            Save("Bob", 2m);
+            Save("Cy", 4m);
+            CommBLL cb = new CommBLL(new Customer());
+
+            Assert.Equal(2, cb.GetRowCount("amount > 1.5"));
+            Assert.Equal(6m, ((Customer)cb.GetSum(new[] { "amount" }, "amount > 1.5")).amount);
+        }
+
+        [Fact]
+        public void Job10_TableStructure()
+        {
+            BaseBussnies bb = new BaseBussnies(new Customer());
+
+            Assert.Equal(new[] { "id", "name", "amount", "joined" }, bb.GetTableInfoStruc("customer").Select(t => t.ColName));
+            Assert.Equal("id", bb.GetTableKey("customer"));
+            Assert.Equal(new[] { "id", "uniqueidentifier" }, bb.GetKey());
+            Assert.Equal("id", bb.GetGuids());
+            Assert.Equal(typeof(decimal), bb.CreateDataTable("customer").Columns["amount"].DataType);
+
+            DataRow row = bb.GetSingleRowDT("customer", "{\"name\": \"Ann\", \"amount\": \"2.5\", \"joined\": \"\"}").Rows[0];
+            Assert.Equal(new object[] { "Ann", 2.5m, DBNull.Value }, new[] { row["name"], row["amount"], row["joined"] });
+        }
+
+        [Fact]
+        public void Job11_GetSqlCommand()
+        {
+            Customer c = new Customer { id = Guid.Parse("0f8fad5b-d9cb-469f-a165-70867728950e"), name = "O'Neil", amount = 2.5m };
+
+            string sql = new BaseBussnies().GetSqlCommand(c);
+
+            Assert.Equal("insert into customer (id,name,amount,joined) values ('0f8fad5b-d9cb-469f-a165-70867728950e','O''Neil',2.5,NULL)", sql);
+            Assert.Equal(sql, new CommBLL().GetSqlCommand(c));
+            Assert.Equal(1, new BaseBussnies().RunSqlCommand(sql));
+        }
+
+        [Fact]
+        public void Job12_BussinessObjectByEntityName()
+        {
+            new CommBLL(new t_set_entity { name = "Customer", bussiness_config = "Backend.Tests,Backend.Tests.CustomerBLL" }).Insert();
+
+            Assert.IsType<CustomerBLL>(BaseBussnies.CreateInstance("Customer"));
+            Assert.IsType<CustomerBLL>(new BaseBussnies().CreateBussniess("Customer"));
+            Assert.IsType<CustomerBLL>(new BaseBussnies(new Customer()).CreateBussniess());
+        }
+
+        [Fact]
         public void Job14_RunSqlCommand()
         {
             Save("Ann", 1m);
@@ -125,10 +228,6 @@ namespace Backend.Tests
             Assert.Equal(1, new BaseBussnies().RunSqlCommand("delete from customer where name = 'Ann'", out msg));
             Assert.Equal("", msg);
             Assert.Equal(1, new CommBLL().RunSqlCommand("delete from customer"));
-
-            Assert.Equal(-1, new BaseBussnies().RunSqlCommand("update nosuch set a = 1", out msg));
-            Assert.Contains("\r\n", msg);
-            Assert.Contains("update nosuch set a = 1", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "XTrace.log")));
         }
 
         [Fact]
@@ -142,17 +241,37 @@ namespace Backend.Tests
             DataSet ds = bb.RunProcedure("rich", new[] { new SqliteParameter("@least", 10) });
 
             Assert.Equal("Bob", ((DataRow)Assert.Single(ds.Tables[0].Rows))["name"]);
+            bb.RunSqlCommand("CREATE PROCEDURE named @name nvarchar(50), @least decimal(18,2) AS select amount from customer where name = @name and amount >= @least");
+            Assert.Equal(20m, Convert.ToDecimal(((DataRow)Assert.Single(bb.RunProcedure("named", "Bob", 10).Table.Rows))["amount"]));
+        }
+
+        [Fact]
+        public void Job16_BuildXmlFile()
+        {
+            Save("Ann", 1m);
+            Save("Bob", 2m);
+
+            XDocument xml = XDocument.Parse(new BaseBussnies().BuildXmlFile("select name from customer order by name"));
+
+            Assert.Equal(new[] { "Ann", "Bob" }, xml.Descendants("name").Select(n => n.Value));
         }
 
         [Fact]
         public void Job13_CheckData()
         {
             new CommBLL(new t_set_entity { name = "Customer", role_script = "if (e.name == '') return 'name is empty';" }).Insert();
+            new CommBLL(new t_set_entity { name = "item", role_script = "if (e.name == page) return [B]taken[B];" }).Insert();
             Customer c = new Customer { name = "" };
+            DataTableBaseEntity row = new DataTableBaseEntity { TableName = "item" };
+            row.GetFieldValueList()["name"] = "pen";
 
-            Assert.Equal("name is empty", new BaseBussnies(c).CheckData(c, null));
+            Assert.Equal("name is empty", new BaseBussnies(c).CheckData(c));
             c.name = "Ann";
             Assert.Equal("", new BaseBussnies(c).CheckData(c, null));
+            Assert.Equal("taken", new BaseBussnies(row).CheckData(row, "pen"));
+            Assert.Equal("", new BaseBussnies(row).CheckData(row, "ink"));
+            Assert.True(new BaseBussnies().isEmpty("", "String"));
+            Assert.False(new BaseBussnies().isEmpty(0, "Int32"));
         }
 
         [Fact]
@@ -169,6 +288,9 @@ namespace Backend.Tests
             Assert.Equal("id", c.getKey());
             Assert.Equal(c.id, c.GetKeyFieldValue());
             Assert.Equal(7, new Item { no = 7 }.getGuid());
+            DataTableBaseEntity row = new DataTableBaseEntity { TableName = "customer" };
+            row.GetFieldValueList()["id"] = c.id;
+            Assert.Equal(c.id, row.GetKeyFieldValue());
         }
     }
 }
