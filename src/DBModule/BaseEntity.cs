@@ -7,16 +7,19 @@ namespace JALDERO.DBModule
     /// </summary>
     public class BaseEntity
     {
+        private TableAttribute Table()
+        {
+            return Attribute.GetCustomAttribute(GetType(), typeof(TableAttribute)) as TableAttribute ?? new TableAttribute { TableName = "", Guid = "" };
+        }
+
         public virtual string GetTableName()
         {
-            TableAttribute ta = Attribute.GetCustomAttribute(GetType(), typeof(TableAttribute)) as TableAttribute;
-            return ta == null ? "" : ta.TableName;
+            return Table().TableName;
         }
 
         public virtual string GetTableId()
         {
-            TableAttribute ta = Attribute.GetCustomAttribute(GetType(), typeof(TableAttribute)) as TableAttribute;
-            return ta == null ? "" : ta.Guid;
+            return Table().Guid;
         }
     }
 

@@ -87,7 +87,7 @@ namespace JALDERO.SPL.Factory
 
         public string SelectCommand(string id)
         {
-            return SelectAllCommand() + " where " + entity.GetTableId() + "='" + id.Replace("'", "''") + "'";
+            return SelectAllCommand() + " where " + entity.GetTableId() + "=" + Literal(id);
         }
 
         public string SelectAllCommand()
