@@ -5,6 +5,7 @@ using JALDERO.DBModule;
 using System.Data.SqlClient;
 using JALDERO.SPL .Factory ;
 using System.Data;
+using System.Text.RegularExpressions;
 using JALDERO.Bussiness;
 using JALDERO.DAL;
 using JALDERO.Common;
@@ -24,7 +25,7 @@ namespace JALDERO.Bussiness
                         get
                         {
                             if (instance == null)
-                                return new BaseBussnies<TEntity>();
+                                instance = new BaseBussnies<TEntity>();
                             return instance;
                         }
                         set
@@ -335,7 +336,7 @@ namespace JALDERO.Bussiness
                                 try
                                 {
                                 //增加top功能   通过扩展语句实现，暂时只提供一个限制
-                                SqlComm = iTop > 0 ? (SqlComm.ToLower().Replace("select", "select top " + iTop.ToString())) : SqlComm;
+                                SqlComm = iTop > 0 ? (new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1)) : SqlComm;
                                 //增加order功能
                                 string ob = (Order == "" || Order == null) ? "" : " Order by " + Order;
                                 ob = ob == "" ? " " : ob + ((Desc == "Yes") ? " Desc " : " Asc");
@@ -366,7 +367,7 @@ namespace JALDERO.Bussiness
                                 try
                                 {
                                     //增加top功能   通过扩展语句实现，暂时只提供一个限制
-                                    SqlComm = iTop > 0 ? (SqlComm.ToLower().Replace("select", "select top " + iTop.ToString())) : SqlComm;
+                                    SqlComm = iTop > 0 ? (new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1)) : SqlComm;
                                     //增加order功能
                                     string ob = (Order == "" || Order == null) ? "" : " Order by " + Order;
                                     ob = ob == "" ? " " : ob + ((Desc == "Yes") ? " Desc " : " Asc");
@@ -409,7 +410,7 @@ namespace JALDERO.Bussiness
                             try
                             {
                                 //增加top功能   通过扩展语句实现，暂时只提供一个限制
-                                SqlComm = iTop > 0 ? (SqlComm.ToLower().Replace("select", "select top " + iTop.ToString())) : SqlComm;
+                                SqlComm = iTop > 0 ? (new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1)) : SqlComm;
                                 //增加order功能
                                 string ob = (Order == "" || Order == null) ? "" : " Order by " + Order;
                                 ob = ob == "" ? " " : ob + ((Desc == "Yes") ? " Desc " : " Asc");
@@ -474,7 +475,7 @@ namespace JALDERO.Bussiness
                                 string p1 = string.IsNullOrEmpty(Order) ? "" : "( Order by " + Order + "  ";
 
                                 p1 = string.IsNullOrEmpty(p1) ? " " : p1 + ((Desc == "Yes") ? " Desc) " : " Asc) ");
-                                if (p1 == "")
+                                if (p1 == " ")
                                 {
                                     p1 = "(order by id desc) ";
                                 }
@@ -553,7 +554,7 @@ namespace JALDERO.Bussiness
                             }
                              IList<BaseEntity> semp = GetEntitysBySqlComm("select " + str + " from " + entity.getTableName() + " where " + Condition);
 
-                            return semp[0];
+                            return semp == null || semp.Count == 0 ? null : semp[0];
                         }
 
 

@@ -11,6 +11,7 @@ namespace JALDERO.Bussiness
     using System.Linq;
     using JALDERO.DBModule.Sys;
     using System.Data;
+    using System.Text.RegularExpressions;
     using JALDERO.Lite;
     using JALDERO.RuleEngine.Core;
 
@@ -248,7 +249,7 @@ namespace JALDERO.Bussiness
             }
             try
             {
-                SqlComm = iTop > 0 ? SqlComm.ToLower().Replace("select", "select top " + iTop) : SqlComm;
+                SqlComm = iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop, 1) : SqlComm;
                 string str = Order == "" || Order == null ? "" : " Order by " + Order;
                 ObjectMapper om = new ObjectMapper( entity);
                 om.SqlComm = SqlComm + " " + str;
@@ -268,7 +269,7 @@ namespace JALDERO.Bussiness
             }
             try
             {
-                SqlComm = iTop > 0 ? SqlComm.ToLower().Replace("select", "select top " + iTop) : SqlComm;
+                SqlComm = iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop, 1) : SqlComm;
                 string str = Order == "" || Order == null ? "" : " Order by " + Order;
                 TObject<T> om = new TObject<T>(SqlComm);
                 om.SqlComm = SqlComm + " " + str;
@@ -480,9 +481,9 @@ namespace JALDERO.Bussiness
                 xa = RunScript(entity,page);
                 
             }
-            catch
+            catch (Exception ex)
             {
-                return xa;
+                return ex.Message;
             }
             return xa;
 
@@ -492,12 +493,12 @@ namespace JALDERO.Bussiness
             t_set_entity se = null;
             if (entity is JALDERO.DBModule.DataTableBaseEntity)//datatable
             {
-                se =this.GetEntityByCondition<t_set_entity>("name='"+SqlText(this.entity.GetTableName())+"'");
+                se =this.GetEntityByCondition<t_set_entity>("name='"+SqlText(entity.GetTableName())+"'");
             }
             else
             {
                 se =
-                this.GetEntityByCondition<t_set_entity>("name='" + this.entity.GetType().Name + "'");
+                this.GetEntityByCondition<t_set_entity>("name='" + entity.GetType().Name + "'");
             }
             if (se == null || string.IsNullOrEmpty(se.role_script))
             {
@@ -509,7 +510,7 @@ namespace JALDERO.Bussiness
                                "               msg = func(entity);\r\n" + "                               ";
                 check = check.Replace("{0}", se.role_script).Replace("[B]","'");
            
-            return RoleRuntimeHost.CheckData(this.entity, check,page);
+            return RoleRuntimeHost.CheckData(entity, check,page);
         }
 
         public virtual string CheckData()

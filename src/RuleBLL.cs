@@ -23,7 +23,7 @@ namespace JALDERO.Bussiness
                 if (rr)
                 {
 
-                    AfterUpdate();
+                    AfterInsert();
 
                 }
                 return rr;

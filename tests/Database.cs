@@ -26,6 +26,12 @@ namespace Backend.Tests
         public string name { get; set; }
     }
 
+    [Table(TableName = "customer")]
+    public class CustomerName : BaseEntity
+    {
+        public string name { get; set; }
+    }
+
     public class CustomerBLL : BaseBussnies
     {
     }

@@ -166,6 +166,7 @@ namespace Backend.Tests
             gb.Order = null;
             gb.PageIndex = 3;
             Assert.Equal(1, gb.GetDataTableSplitPage("").Rows.Count);
+            Assert.Equal(2, new BaseBussnies<CustomerName>(new CustomerName()) { PageIndex = 1, PageSize = 2 }.GetDataTableSplitPage("").Rows.Count);
         }
 
         [Fact]
@@ -178,6 +179,7 @@ namespace Backend.Tests
 
             Assert.Equal(2, cb.GetRowCount("amount > 1.5"));
             Assert.Equal(6m, ((Customer)cb.GetSum(new[] { "amount" }, "amount > 1.5")).amount);
+            Assert.Null(cb.GetSum(new[] { "nosuch" }, "1=1"));
         }
 
         [Fact]
@@ -260,6 +262,7 @@ namespace Backend.Tests
         public void Job13_CheckData()
         {
             new CommBLL(new t_set_entity { name = "Customer", role_script = "if (e.name == '') return 'name is empty';" }).Insert();
+            new CommBLL(new t_set_entity { name = "Item", role_script = "return e.nosuch.length;" }).Insert();
             new CommBLL(new t_set_entity { name = "item", role_script = "if (e.name == page) return [B]taken[B];" }).Insert();
             Customer c = new Customer { name = "" };
             DataTableBaseEntity row = new DataTableBaseEntity { TableName = "item" };
@@ -268,6 +271,8 @@ namespace Backend.Tests
             Assert.Equal("name is empty", new BaseBussnies(c).CheckData(c));
             c.name = "Ann";
             Assert.Equal("", new BaseBussnies(c).CheckData(c, null));
+            Assert.Equal("name is empty", new BaseBussnies(c).CheckData(new Customer { name = "" }, null));
+            Assert.NotEqual("", new BaseBussnies(new Item()).CheckData(new Item(), null));
             Assert.Equal("taken", new BaseBussnies(row).CheckData(row, "pen"));
             Assert.Equal("", new BaseBussnies(row).CheckData(row, "ink"));
             Assert.True(new BaseBussnies().isEmpty("", "String"));
