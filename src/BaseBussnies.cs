@@ -6,7 +6,6 @@ namespace JALDERO.Bussiness
     using JALDERO.SPL.Factory;
     
     using System;
-    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using JALDERO.DBModule.Sys;
@@ -21,8 +20,8 @@ namespace JALDERO.Bussiness
         /// 2019-9-18 
         /// 想统一基础业务逻辑
         /// </summary>
-        private BaseEntity b;
-        public BaseEntity entity { get { return b; } set { b = value; } }
+        private BaseEntity _entity;
+        public BaseEntity entity { get { return _entity; } set { _entity = value; } }
         public BaseBussnies(BaseEntity entitys)
         {
             entity = entitys;
@@ -48,8 +47,8 @@ namespace JALDERO.Bussiness
 
         public virtual bool Insert(object entitys)
         {
-            DialectFactory xdi = Dialects.GetDialect(entitys);
-            return xdi.Save();
+            DialectFactory df = Dialects.GetDialect(entitys);
+            return df.Save();
            
            
         }
@@ -81,8 +80,8 @@ namespace JALDERO.Bussiness
         public virtual bool Update(object entitys)
         {
             
-            DialectFactory xdi = Dialects.GetDialect(entitys);
-            return xdi.Update();
+            DialectFactory df = Dialects.GetDialect(entitys);
+            return df.Update();
         }
 
         public virtual bool Update(object entitys, out string msg)
@@ -111,8 +110,8 @@ namespace JALDERO.Bussiness
 
         public virtual bool delete(object entitys)
         {
-            DialectFactory xdi = Dialects.GetDialect(entitys);
-            return xdi.Delete();
+            DialectFactory df = Dialects.GetDialect(entitys);
+            return df.Delete();
         }
 
         public virtual bool delete(object entitys, out string msg)
@@ -136,8 +135,8 @@ namespace JALDERO.Bussiness
 
         public virtual bool delete(string condition)
         {
-            DialectFactory xdi = Dialects.GetDialect(entity);
-            return xdi.Delete( condition);
+            DialectFactory df = Dialects.GetDialect(entity);
+            return df.Delete( condition);
         }
 
         public virtual BaseEntity GetEntityById(string id)
@@ -149,10 +148,10 @@ namespace JALDERO.Bussiness
 
             try
             {
-                DialectFactory xdi = Dialects.GetDialect(entity);
+                DialectFactory df = Dialects.GetDialect(entity);
                 
-                string xc = xdi.SelectCommand(id);
-                return GetEntityBySqlComm(xc) as BaseEntity;
+                string sql = df.SelectCommand(id);
+                return GetEntityBySqlComm(sql) as BaseEntity;
             }
             catch
             {
@@ -170,8 +169,8 @@ namespace JALDERO.Bussiness
                 {
                     try
                     {
-                        string[] cc = se.bussiness_config.Split(',');
-                        return Reflection.CreateInstance( cc[0],  cc[1]) as BaseBussnies;
+                        string[] config = se.bussiness_config.Split(',');
+                        return Reflection.CreateInstance( config[0],  config[1]) as BaseBussnies;
                     }
                     catch
                     {
@@ -183,8 +182,8 @@ namespace JALDERO.Bussiness
 
         public virtual T GetEntityById<T>(int id)
         {
-            BaseEntity ss = (object)Activator.CreateInstance<T>() as BaseEntity;
-            return GetEntityByCondition<T>(ss.GetTableId() + "=" + id);
+            BaseEntity be = Activator.CreateInstance<T>() as BaseEntity;
+            return GetEntityByCondition<T>(be.GetTableId() + "=" + id);
         }
 
         public virtual object GetEntityBySqlComm(string SqlComm)
@@ -206,8 +205,8 @@ namespace JALDERO.Bussiness
         }
         public virtual T GetEntityById<T>(Guid id)
         {
-            BaseEntity ss = (object)Activator.CreateInstance<T>() as BaseEntity;
-            return GetEntityByCondition<T>(ss.GetTableId() + "='" + id.ToString() + "'");
+            BaseEntity be = Activator.CreateInstance<T>() as BaseEntity;
+            return GetEntityByCondition<T>(be.GetTableId() + "='" + id.ToString() + "'");
         }
 
         public virtual T GetEntityBySqlComm<T>(string SqlComm)
@@ -219,8 +218,7 @@ namespace JALDERO.Bussiness
             }
             try
             {
-                object oo = Activator.CreateInstance<T>();
-                ObjectMapper om = new ObjectMapper(oo,SqlComm);
+                ObjectMapper om = new ObjectMapper(Activator.CreateInstance<T>(),SqlComm);
                 om.SqlComm = SqlComm;
                 return (T)om.DataTableToObject();
             }
@@ -250,10 +248,10 @@ namespace JALDERO.Bussiness
             try
             {
                 SqlComm = iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop, 1) : SqlComm;
-                string str = Order == "" || Order == null ? "" : " Order by " + Order;
+                string order = Order == "" || Order == null ? "" : " Order by " + Order;
                 ObjectMapper om = new ObjectMapper( entity);
-                om.SqlComm = SqlComm + " " + str;
-                return om.DatatableToObject() as IList<BaseEntity>;
+                om.SqlComm = SqlComm + " " + order;
+                return om.DatatableToObject();
             }
             catch( Exception ex)
             {
@@ -270,9 +268,9 @@ namespace JALDERO.Bussiness
             try
             {
                 SqlComm = iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop, 1) : SqlComm;
-                string str = Order == "" || Order == null ? "" : " Order by " + Order;
+                string order = Order == "" || Order == null ? "" : " Order by " + Order;
                 TObject<T> om = new TObject<T>(SqlComm);
-                om.SqlComm = SqlComm + " " + str;
+                om.SqlComm = SqlComm + " " + order;
                 return om.DatatableToObject<T>();
             }
             catch( Exception ex)
@@ -343,7 +341,7 @@ namespace JALDERO.Bussiness
                 ObjectMapper om = new ObjectMapper(entity);
 
                 om.SqlComm = SqlComm;
-                return om.DatatableToObject() as IList<BaseEntity>;
+                return om.DatatableToObject();
             }
             catch
             {
@@ -414,8 +412,7 @@ namespace JALDERO.Bussiness
             }
 
             DialectFactory df = Dialects.GetDialect(entity);
-            IList<BaseEntity> xa = GetEntitysBySqlComm(df.SelectAllCommand() + " where " + Condition) as IList<BaseEntity>;
-            return xa;
+            return GetEntitysBySqlComm(df.SelectAllCommand() + " where " + Condition);
         }
         public virtual IList<T> GetEntitys<T>(string Condition)
         {
@@ -440,13 +437,13 @@ namespace JALDERO.Bussiness
             {
                 return null;
             }
-            IList<BaseEntity> xin = new List<BaseEntity>();
-            for (int ij = 0; ij < id.Length ; ij++)
+            IList<BaseEntity> list = new List<BaseEntity>();
+            for (int i = 0; i < id.Length ; i++)
             {
-                BaseEntity be = GetEntityById(id[ij]);
-                xin.Add(be);
+                BaseEntity be = GetEntityById(id[i]);
+                list.Add(be);
             }
-            return xin;
+            return list;
         }
 
         public virtual object GetEntityByCondition(string Condition)
@@ -465,33 +462,33 @@ namespace JALDERO.Bussiness
             if (entity == null)
                 return CheckData();
            
-                string xa = RunScript(entity,null);
-                if (string.IsNullOrEmpty(xa))
+                string msg = RunScript(entity,null);
+                if (string.IsNullOrEmpty(msg))
                     return CheckData();
                 else
-                    return xa;
+                    return msg;
             
         }
         //此业务逻辑的入口函数b
         public virtual string CheckData(BaseEntity entity,object page)
         {
-            string xa = "";
+            string msg = "";
             try
             {
-                xa = RunScript(entity,page);
+                msg = RunScript(entity,page);
                 
             }
             catch (Exception ex)
             {
                 return ex.Message;
             }
-            return xa;
+            return msg;
 
         }
         public string RunScript(BaseEntity entity,object page)
         {
             t_set_entity se = null;
-            if (entity is JALDERO.DBModule.DataTableBaseEntity)//datatable
+            if (entity is DataTableBaseEntity)//datatable
             {
                 se =this.GetEntityByCondition<t_set_entity>("name='"+SqlText(entity.GetTableName())+"'");
             }
@@ -550,10 +547,10 @@ namespace JALDERO.Bussiness
 
         public string GetGuids()
         {
-            if(entity is JALDERO.DBModule.DataTableBaseEntity)
+            if(entity is DataTableBaseEntity)
             {
-                JALDERO.DBModule.DataTableBaseEntity dte = (JALDERO.DBModule.DataTableBaseEntity)entity;
-                if (!string.IsNullOrEmpty(((JALDERO.DBModule.DataTableBaseEntity)entity).TableKey))
+                DataTableBaseEntity dte = (DataTableBaseEntity)entity;
+                if (!string.IsNullOrEmpty(dte.TableKey))
                 {
                     return dte.TableKey;
                 }
@@ -572,8 +569,8 @@ namespace JALDERO.Bussiness
             }
             else
             {
-                Type tye = entity.GetType();
-                object[] attributes = tye.GetCustomAttributes(true);
+                Type t = entity.GetType();
+                object[] attributes = t.GetCustomAttributes(true);
                 foreach (Attribute attribute in attributes)
                 {
                     TableAttribute tb = attribute as TableAttribute;
@@ -593,14 +590,14 @@ namespace JALDERO.Bussiness
         }
         public string[] GetKey( string tableName )
         {
-            string[] ss = new string[2];
+            string[] key = new string[2];
             TableInfoStruc tb = GetEntityByCondition<TableInfoStruc>("TableName='" + SqlText(tableName) + "' and Substring(PKey,1,1)='Y'");
             if(tb !=null)
             {
-                ss[0] = tb.ColName;
-                ss[1] = tb.CType;
+                key[0] = tb.ColName;
+                key[1] = tb.CType;
             }
-            return ss;
+            return key;
         }
         public virtual IList<BaseEntity> GetEntitysSplitPage()
         {
@@ -615,7 +612,7 @@ namespace JALDERO.Bussiness
 
                 ObjectMapper om = new ObjectMapper( entity);
                 om.SqlComm = SqlComm;
-                return om.DatatableToObject() as IList<BaseEntity>;
+                return om.DatatableToObject();
             }
             catch
             {
@@ -625,8 +622,8 @@ namespace JALDERO.Bussiness
 
         public int RunSqlCommand(string SqlCommand)
         {
-            DAL.DbSql xa = new DAL.DbSql();
-            return xa.ExecuteSqlTran(SqlCommand);
+            DAL.DbSql dbsql = new DAL.DbSql();
+            return dbsql.ExecuteSqlTran(SqlCommand);
         }
 
         public int RunSqlCommand(string SqlCommand, out string msg)
@@ -650,30 +647,30 @@ namespace JALDERO.Bussiness
 
         public DataSet RunProcedure(string storedProcName, IDataParameter[] parameters)
         {
-            DAL.DbSql xa = new DAL.DbSql();
-            return (xa.RunProcedure(storedProcName, parameters,true));
+            DAL.DbSql dbsql = new DAL.DbSql();
+            return dbsql.RunProcedure(storedProcName, parameters,true);
         }
 
         public IResultSet RunProcedure(string storeProcName,params object[] para)
         {
-            IResultSet irs = null;
+            IResultSet rs = null;
             using (IDb db = DBHelper.CreateDb("ConnString"))
 
             {
-                irs = db.Exec(storeProcName, para);
+                rs = db.Exec(storeProcName, para);
             }
-            return irs;
+            return rs;
         }
 
-        private int c;
+        private int _iTop;
         public virtual int iTop {
             get
             {
-                return c;
+                return _iTop;
             }
             set
             {
-                c = value;
+                _iTop = value;
             }
 
         }     
@@ -681,51 +678,51 @@ namespace JALDERO.Bussiness
         public virtual string Order {
             get
             {
-                return d;
+                return _Order;
             }
             set
             {
-                d = value;
+                _Order = value;
             }
 
         }
-        private string d;
+        private string _Order;
         public virtual string Desc {
             get
             {
-                return e;
+                return _Desc;
             }
             set
             {
-                e = value;
+                _Desc = value;
             }
 
         }
-        private string e;
+        private string _Desc;
         public virtual int PageIndex
         {
             get
             {
-                return f;
+                return _PageIndex;
             }
             set
             {
-                f = value;
+                _PageIndex = value;
             }
 
         }
-        private int f;
+        private int _PageIndex;
         public virtual int PageSize {
             get
             {
-                return g;
+                return _PageSize;
             }
             set
             {
-                g = value;
+                _PageSize = value;
             }
             
         }
-        private int g;
+        private int _PageSize;
     }
 }
