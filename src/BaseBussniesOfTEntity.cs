@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 
 using JALDERO.DBModule;
-using System.Data.SqlClient;
-using JALDERO.SPL .Factory ;
+using JALDERO.SPL.Factory;
 using System.Data;
 using System.Text.RegularExpressions;
-using JALDERO.Bussiness;
 using JALDERO.DAL;
-using JALDERO.Common;
 
 using JALDERO.SPL.ORM;
 namespace JALDERO.Bussiness
@@ -16,7 +13,7 @@ namespace JALDERO.Bussiness
         #region BaseBussnies
         public partial class BaseBussnies<TEntity> where TEntity : BaseEntity
             {
-                    #region Instence
+                    #region Instance
                     public  BaseBussnies<TEntity> instance;
 
 
@@ -306,7 +303,7 @@ namespace JALDERO.Bussiness
                     /// </summary>
                     /// <param name="SqlComm"></param>
                     /// <returns></returns>
-                    public virtual System.Data.DataTable GetDataBySqlComm(string SqlComm)
+                    public virtual DataTable GetDataBySqlComm(string SqlComm)
                     {
                         if (SqlComm == null || SqlComm == string.Empty)
                         {
@@ -358,7 +355,7 @@ namespace JALDERO.Bussiness
                     /// </summary>
                     /// <param name="SqlComm"></param>
                     /// <returns></returns>
-                    public virtual System.Data.DataTable GetDataTableBySqlComm(string SqlComm)
+                    public virtual DataTable GetDataTableBySqlComm(string SqlComm)
                     {
                                 if (SqlComm == null || SqlComm == string.Empty)
                                 {
@@ -441,11 +438,11 @@ namespace JALDERO.Bussiness
                             {
 
                                 //generator sql
-                                string p1 = string.IsNullOrEmpty(Order) ? "" : "( Order by " + Order + " ";
+                                string order = string.IsNullOrEmpty(Order) ? "" : "( Order by " + Order + " ";
 
-                                p1 = string.IsNullOrEmpty(p1) ? " " : p1 + ((Desc == "Yes") ? " Desc) " : " Asc) ");
+                                order = string.IsNullOrEmpty(order) ? " " : order + ((Desc == "Yes") ? " Desc) " : " Asc) ");
 
-                                sql = "SELECT TOP " + PageSize.ToString() + " * FROM  (  SELECT ROW_NUMBER() OVER" + p1 + " AS RowNumber,* FROM "
+                                sql = "SELECT TOP " + PageSize.ToString() + " * FROM  (  SELECT ROW_NUMBER() OVER" + order + " AS RowNumber,* FROM "
                                 + entity.getTableName ()
                                                + (string.IsNullOrEmpty(Condition) ?
                                                 "" : " where " + Condition)
@@ -464,7 +461,7 @@ namespace JALDERO.Bussiness
                         /// </summary>
                         /// <param name="Condition"></param>
                         /// <returns>结果集，如果为空，则错误</returns>
-                        public virtual System.Data.DataTable GetDataTableSplitPage(string Condition)
+                        public virtual DataTable GetDataTableSplitPage(string Condition)
                         {
                             Order = Order == "" || Order == null ? entity.getKey() :  Order;
                             string sql = string.Empty;
@@ -472,14 +469,14 @@ namespace JALDERO.Bussiness
                             {
 
                                 //generator sql
-                                string p1 = string.IsNullOrEmpty(Order) ? "" : "( Order by " + Order + "  ";
+                                string order = string.IsNullOrEmpty(Order) ? "" : "( Order by " + Order + "  ";
 
-                                p1 = string.IsNullOrEmpty(p1) ? " " : p1 + ((Desc == "Yes") ? " Desc) " : " Asc) ");
-                                if (p1 == " ")
+                                order = string.IsNullOrEmpty(order) ? " " : order + ((Desc == "Yes") ? " Desc) " : " Asc) ");
+                                if (order == " ")
                                 {
-                                    p1 = "(order by id desc) ";
+                                    order = "(order by id desc) ";
                                 }
-                                sql = "SELECT TOP " + PageSize.ToString() + " * FROM  (  SELECT ROW_NUMBER() OVER" + p1 + " AS RowNumber,* FROM "
+                                sql = "SELECT TOP " + PageSize.ToString() + " * FROM  (  SELECT ROW_NUMBER() OVER" + order + " AS RowNumber,* FROM "
                                 + entity.getTableName()
                                                + (string.IsNullOrEmpty(Condition) ?
                                                 "" : " where " + Condition)
@@ -552,9 +549,9 @@ namespace JALDERO.Bussiness
                                     str += (",sum(" + s + ") as " + s + "");
                                 }
                             }
-                             IList<BaseEntity> semp = GetEntitysBySqlComm("select " + str + " from " + entity.getTableName() + " where " + Condition);
+                             IList<BaseEntity> rows = GetEntitysBySqlComm("select " + str + " from " + entity.getTableName() + " where " + Condition);
 
-                            return semp == null || semp.Count == 0 ? null : semp[0];
+                            return rows == null || rows.Count == 0 ? null : rows[0];
                         }
 
 
@@ -621,13 +618,13 @@ namespace JALDERO.Bussiness
     /// <summary>
     /// 通用的业务实现(仅对于快速开发有效)
     /// </summary>
-    public class CommBLL : BaseBussnies<JALDERO.DBModule.BaseEntity>
+    public class CommBLL : BaseBussnies<BaseEntity>
     {
         public CommBLL()
         {
 
         }
-        public CommBLL( JALDERO.DBModule.BaseEntity  obj)
+        public CommBLL( BaseEntity  obj)
         {
             this.entity = obj; 
         }
@@ -641,7 +638,7 @@ namespace JALDERO.Bussiness
         {
 
         }
-        public EnttityBLL(JALDERO.DBModule.BaseEntity  obj) : base(obj)
+        public EnttityBLL(BaseEntity  obj) : base(obj)
         {
 
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using JALDERO.DBModule;
-using JALDERO.Bussiness;
 using JALDERO.Common;
 
 namespace JALDERO.Bussiness
@@ -47,7 +46,7 @@ namespace JALDERO.Bussiness
         {
             if (entity is DataTableBaseEntity)
             {
-                JALDERO.Bussiness.BaseBussnies bb = new JALDERO.Bussiness.BaseBussnies(entity);
+                BaseBussnies bb = new BaseBussnies(entity);
                 return bb.GetTableKey(entity.getTableName ());
             }
             else
@@ -137,7 +136,7 @@ namespace JALDERO.Bussiness
         {
             if (entity is DataTableBaseEntity)
             {
-                SortedDictionary<string,object> sds=(SortedDictionary<string,object>) (entity as DataTableBaseEntity).GetFieldValueList();
+                SortedDictionary<string,object> sds=(entity as DataTableBaseEntity).GetFieldValueList();
                 return sds[entity.getKey()] as Guid?;
             }
             else

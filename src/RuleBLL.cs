@@ -1,11 +1,6 @@
 namespace JALDERO.Bussiness
 {
     using JALDERO.DBModule;
-    using JALDERO.Common;
-    using JALDERO.SPL.ORM;
-    using JALDERO.SPL.Factory;
-    
-    using JALDERO.DBModule.Sys;
 
     public class RuleBLL :BaseBussnies
     {
