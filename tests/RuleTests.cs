@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The rules, branches and error paths that the jobs rest on.
+    /// The rules, branches and error paths that the business classes rest on.
     /// </summary>
     public class RuleTests : Database
     {

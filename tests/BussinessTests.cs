@@ -11,9 +11,9 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// One test a job of ../shared/JOBS.md, through the business classes as a caller joins them.
+    /// One test for each thing the library does, through the business classes as a caller joins them.
     /// </summary>
-    public class JobTests : Database
+    public class BussinessTests : Database
     {
         private static string[] Names(System.Collections.Generic.IEnumerable<object> entitys)
         {
@@ -21,7 +21,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job1_Insert()
+        public void Insert()
         {
             string msg;
             Customer c = new Customer { id = Guid.NewGuid(), name = "Cy" };
@@ -37,7 +37,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job2_Update()
+        public void Update()
         {
             Customer c = Save("Ann", 1m);
             string msg;
@@ -55,7 +55,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job3_Delete()
+        public void Delete()
         {
             Customer[] c = new[] { Save("Ann", 1m), Save("Bob", 2m), Save("Cy", 3m), Save("Di", 4m), Save("Ed", 5m), Save("Fay", 6m) };
 
@@ -70,7 +70,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job4_GetByKey()
+        public void GetByKey()
         {
             Customer a = Save("Ann", 1m), b = Save("Bob", 2m);
             new CommBLL(new Item { no = 7, name = "pen" }).Insert();
@@ -86,7 +86,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job5_QueryByCondition()
+        public void QueryByCondition()
         {
             Save("Ann", 1m);
             Save("Bob", 2m);
@@ -112,7 +112,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job6_QueryBySql()
+        public void QueryBySql()
         {
             Save("Ann", 1m);
             Save("Bob", 2m);
@@ -130,7 +130,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job7_DataTables()
+        public void DataTables()
         {
             Save("Ann", 1m);
             Save("Bob", 2m);
@@ -150,7 +150,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job8_Paging()
+        public void Paging()
         {
             for (int i = 1; i <= 5; i++)
             {
@@ -170,7 +170,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job9_CountAndSum()
+        public void CountAndSum()
         {
             Save("Ann", 1.5m);
             Save("Bob", 2m);
@@ -183,7 +183,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job10_TableStructure()
+        public void TableStructure()
         {
             BaseBussnies bb = new BaseBussnies(new Customer());
 
@@ -198,7 +198,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job11_GetSqlCommand()
+        public void GetSqlCommand()
         {
             Customer c = new Customer { id = Guid.Parse("0f8fad5b-d9cb-469f-a165-70867728950e"), name = "O'Neil", amount = 2.5m };
 
@@ -210,7 +210,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job12_BussinessObjectByEntityName()
+        public void BussinessObjectByEntityName()
         {
             new CommBLL(new t_set_entity { name = "Customer", bussiness_config = "Backend.Tests,Backend.Tests.CustomerBLL" }).Insert();
 
@@ -220,7 +220,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job14_RunSqlCommand()
+        public void RunSqlCommand()
         {
             Save("Ann", 1m);
             Save("Bob", 2m);
@@ -233,7 +233,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job15_RunProcedure()
+        public void RunProcedure()
         {
             BaseBussnies bb = new BaseBussnies();
             Save("Ann", 5m);
@@ -248,7 +248,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job16_BuildXmlFile()
+        public void BuildXmlFile()
         {
             Save("Ann", 1m);
             Save("Bob", 2m);
@@ -259,7 +259,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job13_CheckData()
+        public void CheckData()
         {
             new CommBLL(new t_set_entity { name = "Customer", role_script = "if (e.name == '') return 'name is empty';" }).Insert();
             new CommBLL(new t_set_entity { name = "Item", role_script = "return e.nosuch.length;" }).Insert();
@@ -280,7 +280,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job17_EntityHelpers()
+        public void EntityHelpers()
         {
             Customer c = Save("Ann", 3m);
             Customer d = new Customer { id = c.id };
